@@ -55,7 +55,7 @@ namespace SOMS {
                 // default 0.
                 if (freq[i] < 0.000001) continue;
                 cluster c = new cluster();
-                c.inppos.Add(GNN.V[i].W);
+                c.inppos.Add((double[])GNN.V[i].W.Clone());
                 c.members.Add(i);
                 c.weights.Add(freq[i]);
                 c.sumW += c.weights[0];

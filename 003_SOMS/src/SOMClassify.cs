@@ -242,10 +242,9 @@ namespace SOMS
                     if (cls[i, j] < 0.000001)
                         continue;
                     cluster c = new cluster();
-                    // This adds a reference to the neuron weight array, not a copy. combine later
-                    // writes the centroid into inppos[0], so this row of SOM.W is changed in
-                    // place.
-                    c.inppos.Add(SOM.W[i, j]);
+                    // A copy of the neuron weights: combine writes the centroid into inppos[0],
+                    // which must not move the neuron itself.
+                    c.inppos.Add((double[])SOM.W[i, j].Clone());
                     c.members.Add(new System.Drawing.Point(i,j));
                     c.weights.Add(cls[i,j]);
                     c.sumW += c.weights[0];

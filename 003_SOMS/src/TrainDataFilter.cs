@@ -348,7 +348,7 @@ namespace SOMS
             // Without one, the classes come from unsupervised clustering of the SOM.
             if (selinputs.Length > 0)
             {
-                cl = new SOMClassify(som, selinputs);
+                cl = new SOMClassify(som, InputsProjection(selinputs, dims));
                 myAccuracy = cl.CalcAccuracy(idxListForError, projection.V);
             }
             else
@@ -414,10 +414,10 @@ namespace SOMS
                     ErrorRate = 1 - aktError;
                     var nowInputs = InputsProjection(selinputs, dims);
                     newCl = new SOMClassify(newSom, nowInputs);
-                    // The accuracy is measured with the first classifier cl against the new data's
+                    // The accuracy is measured with the new classifier against the new data's
                     // vectors, and aktError is updated in the same expression. The distortion is
                     // the drop from the starting accuracy.
-                    distortion = myAccuracy - (aktError = cl.CalcAccuracy(idxListForError, nextStepData.V));
+                    distortion = myAccuracy - (aktError = newCl.CalcAccuracy(idxListForError, nextStepData.V));
                 }
                 else
                 {

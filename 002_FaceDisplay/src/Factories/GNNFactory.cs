@@ -40,7 +40,7 @@ namespace FaceDisplay.Factories
         {
             this.NormalWeight = 0.01;
             this.DifferencePercentageThreshold = 0.3;
-            this.InputType = SOMInput.FullFlex;
+            this.InputType = SOMInput.FullFlexible;
         }
 
         public override ControllableANN CreateANN()
@@ -52,7 +52,7 @@ namespace FaceDisplay.Factories
             {
                 case SOMInput.VertexWithNormal: dim = 6; break;
                 case SOMInput.VertexWithNormalDifference: dim = 4; break;
-                case SOMInput.FullFlex:
+                case SOMInput.FullFlexible:
                     // The network dimension comes from the prepared data, so FullFlexData must be
                     // set before CreateANN is called.
                     if (this.FullFlexData == null) throw new System.Exception("FullFlexData must be available first!");
@@ -87,7 +87,7 @@ namespace FaceDisplay.Factories
                     data = ModelTrainDataExtractor.ExtractPointNormalDifference(faceModel, this.NormalWeight); break;
                 case SOMInput.Raw3DFilteredDifference:
                     data = ModelTrainDataExtractor.ExtractRaw3DFilteredDifference(faceModel, this.DifferencePercentageThreshold); break;
-                case SOMInput.FullFlex:
+                case SOMInput.FullFlexible:
                     data = this.FullFlexData; break;
                 default:
                     data = ModelTrainDataExtractor.ExtractPoints(faceModel); break;
