@@ -82,9 +82,9 @@ namespace ShowLenetOutput
             for (int i = 0; i < o.Dimension; i++)
             {
                 var partdir = Path.Combine(toDir, "p" + i);
-                // The list is named from the fixed split names even when there are not three
-                // splits, so more than three splits would index past that array.
-                result.Add(new NamedList<NamedList<NamedList<FeatureMap3D>>>(setnames[i]));
+                // The list takes the split's name from sn, so a dump without three splits shows
+                // its lists as user tests.
+                result.Add(new NamedList<NamedList<NamedList<FeatureMap3D>>>(sn[i]));
                 ProcessSet(o[i], partdir, sn[i], i, result[i]);
             }
             return result;
