@@ -260,7 +260,8 @@ namespace Rendering
 
             GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Diffuse, defuse);
 
-            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Ambient, FaceModel.AmbientIntensity);
+            // Ambient takes four components; the intensity gives a gray.
+            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Ambient, new OpenTK.Graphics.Color4(FaceModel.AmbientIntensity, FaceModel.AmbientIntensity, FaceModel.AmbientIntensity, 1));
 
             GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Specular, specular);
 
