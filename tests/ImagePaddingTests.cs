@@ -59,7 +59,7 @@ namespace Tests
                 "flat = lambda d: [v for s in d for v in (s if isinstance(s, list) else [s])]\n" +
                 "for data, lbl in m.get_faces():\n" +
                 "    print(','.join(str(l) for l in lbl))\n" +
-                "    for d in data: print(' '.join('%g' % v for v in flat(d)))\n";
+                "    for d in data: print(' '.join(repr(v) for v in flat(d)))\n";
             var psi = new ProcessStartInfo("python3", "-c \"" + code.Replace("\"", "\\\"") + "\"")
             { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (var p = Process.Start(psi))
@@ -69,6 +69,18 @@ namespace Tests
                 p.WaitForExit();
                 Assert.True(p.ExitCode == 0, err);
                 return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            }
+        }
+
+        /// <summary>Starts the built ImagePadding.exe with the arguments, as its command-line users do.</summary>
+        internal static void RunImagePadding(params string[] args)
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImagePadding.exe");
+            var line = string.Join(" ", new[] { exe }.Concat(args).Select(a => "\"" + a + "\""));
+            using (var p = Process.Start(new ProcessStartInfo("mono", line) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                var err = p.StandardError.ReadToEnd();
+                Assert.True(p.WaitForExit(60000) && p.ExitCode == 0, err);
             }
         }
 
@@ -164,15 +176,8 @@ namespace Tests
             var dir = NewDir();
             var input = Bmp(dir, "face_m", 4, 3);
             var box = Box3d(dir, "box", 2);
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImagePadding.exe");
-            foreach (var args in new[] { "2d \"" + input + "\" \"" + Path.Combine(dir, "out2.py") + "\" 6 5", "3d \"" + box + "\" \"" + Path.Combine(dir, "out3.py") + "\"" })
-            {
-                using (var p = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false, RedirectStandardError = true }))
-                {
-                    var err = p.StandardError.ReadToEnd();
-                    Assert.True(p.WaitForExit(60000) && p.ExitCode == 0, err);
-                }
-            }
+            RunImagePadding("2d", input, Path.Combine(dir, "out2.py"), "6", "5");
+            RunImagePadding("3d", box, Path.Combine(dir, "out3.py"));
             using (var padded = new Bitmap(Path.Combine(dir, "pad.face_m.bmp")))
                 Assert.Equal(new Size(6, 5), padded.Size);
             var row = new int[30];

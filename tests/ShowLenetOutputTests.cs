@@ -23,6 +23,15 @@ namespace Tests
             return (T)f.Controls.Find(name, true)[0];
         }
 
+        /// <summary>Redraws the control and counts the drawn pixels that match.</summary>
+        internal static int Pixels(OpenTK.GLControl gl, Func<Color, bool> match)
+        {
+            gl.Refresh();
+            Application.DoEvents();
+            using (var shot = gl.GrabScreenshot())
+                return Enumerable.Range(0, shot.Width * shot.Height).Count(i => match(shot.GetPixel(i % shot.Width, i / shot.Width)));
+        }
+
         [Fact]
         public void LenetOutputReadsTheNestedDump()
         {
@@ -126,13 +135,7 @@ namespace Tests
                 Find<Button>(f, "btn3d").PerformClick();
                 var tree = Find<TreeView>(f, "tvMaps");
                 var gl = Find<OpenTK.GLControl>(f, "glControl");
-                Func<int> lit = () =>
-                {
-                    gl.Refresh();
-                    Application.DoEvents();
-                    using (var shot = gl.GrabScreenshot())
-                        return Enumerable.Range(0, shot.Width * shot.Height).Count(i => shot.GetPixel(i % shot.Width, i / shot.Width).G > 20);
-                };
+                Func<int> lit = () => Pixels(gl, c => c.G > 20);
                 Assert.Equal(0, lit());
                 tree.SelectedNode = tree.Nodes[0].Nodes[1].Nodes[0].Nodes[1];
                 Assert.StartsWith(" (1): label 1, network's output 0", Find<Label>(f, "lblInfo").Text);

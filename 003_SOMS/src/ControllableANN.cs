@@ -45,5 +45,10 @@ namespace SOMS
         bool GrayZOrder { get; set; }
 
         TrainData DefaultInput { get; set; }
+
+        /// <summary>
+        /// Maps the triangles to clusters with a gray value each
+        /// </summary>
+        GrayFaces GetGrayFaces(TrainData inputData, System.Collections.Generic.List<int> triangles);
     }
 }
