@@ -104,7 +104,6 @@ namespace Tests
                 f.Show();
                 ((NumericUpDown)f.Controls.Find("numericUpDownWidth", true)[0]).Value = 8;
                 ((NumericUpDown)f.Controls.Find("numericUpDownHeight", true)[0]).Value = 6;
-                ((TextBox)f.Controls.Find("tbTargetDir", true)[0]).Text = "$dir" + Path.DirectorySeparatorChar + "padded";
                 Click(f, small + Environment.NewLine + large + Environment.NewLine + Path.Combine(dir, "notes.txt"), "btnPad");
             }
             using (var padded = new Bitmap(Path.Combine(dir, "padded", "small.bmp")))
@@ -121,6 +120,21 @@ namespace Tests
                 Assert.Equal(Color.FromArgb(10 * 9 + 6, 0, 200).ToArgb(), cropped.GetPixel(7, 5).ToArgb());
             }
             Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "padded")).Length);
+        }
+
+        [Fact]
+        public void DroppedFilesAreAddedToTheList()
+        {
+            using (var f = new ImagePadding.MainForm())
+            {
+                f.Show();
+                var box = (TextBox)f.Controls.Find("tbFiles", true)[0];
+                var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { "/a/one.bmp", "/a/two.bmp" }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+                foreach (var name in new[] { "OnDragOver", "OnDragDrop", "OnDragDrop" })
+                    typeof(Control).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { drop });
+                Assert.Equal(DragDropEffects.All, drop.Effect);
+                Assert.Equal(new[] { "/a/one.bmp", "/a/two.bmp", "/a/one.bmp", "/a/two.bmp" }, box.Lines);
+            }
         }
 
         [Fact]

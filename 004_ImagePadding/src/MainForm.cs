@@ -76,9 +76,11 @@ namespace ImagePadding
                     string filew = Path.GetFileNameWithoutExtension(file);
                     string outdir = tbTargetDir.Text;
                     // "$dir" in the target directory is replaced by each input file's own folder,
-                    // so the default "$dir\padded" writes next to each source.
+                    // so the default "$dir\padded" writes next to each source; backslashes are
+                    // folder separators on every system.
                     outdir = outdir.Replace("$dir", Path.GetDirectoryName(file));
                     outdir = outdir.Replace("\\\\", "\\");
+                    outdir = outdir.Replace('\\', Path.DirectorySeparatorChar);
                     if(!Directory.Exists(outdir)) Directory.CreateDirectory(outdir);
                     // Output is always saved as .bmp with the input's base name, so inputs
                     // differing only in extension overwrite each other.
