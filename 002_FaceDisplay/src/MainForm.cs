@@ -107,6 +107,8 @@ namespace FaceDisplay
                 allTriangles = Enumerable.Range(0, model.Triangles.Count).ToList();
                 fullFlexData = ModelTrainDataExtractor.ExtractFullFlex(model);
                 foreach (var factory in ANNFactoryRegistry.Instance.Factories.Values) factory.FullFlexData = fullFlexData;
+                // The selector map of the previous data does not fit the new data.
+                filter.Reset();
                 filter.InputData = fullFlexData;
                 if (drawable != null) drawable.Dispose();
                 if (glSom != null) glSom.Dispose();
@@ -316,7 +318,8 @@ namespace FaceDisplay
             GL.Ortho(-0.25, 1.25, -0.25, 1.25, -3, 3);
             GL.MatrixMode(MatrixMode.Modelview);
             GL.LoadIdentity();
-            // About the centre of the unit cube: the inverse of the turn GrayBox.BoxFromFaces gives the vertices.
+            // About the centre of the unit cube, the same turn GrayBox.BoxFromFaces gives the
+            // vertices, so the box it builds lines up with the screen.
             GL.Translate(0.5, 0.5, 0.5);
             GL.Rotate(rotY, 0, 1, 0);
             GL.Rotate(rotX, 1, 0, 0);
