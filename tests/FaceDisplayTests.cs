@@ -106,7 +106,7 @@ namespace Tests
                 ((GNNFactory)Settings(f, 0)).InputType = SOMInput.Raw3DFilteredDifference;
                 Click(f, "btnCreate");
                 Find<CheckBox>(f, "cbModel").Checked = true;
-                Pixels(gl, c => true);
+                gl.Refresh();
                 Assert.Matches("^Skipped [1-9][0-9]* triangles$", Find<Label>(f, "lblStatus").Text);
                 Click(f, "btnGrayFaces");
                 Assert.Matches("^[0-9]+ gray values$", Find<Label>(f, "lblStatus").Text);

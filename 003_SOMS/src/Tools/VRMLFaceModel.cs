@@ -173,7 +173,7 @@ namespace Tools
         {
             int start = tokens.IndexOf("[", from) + 1;
             int end = tokens.IndexOf("]", start);
-            return tokens.GetRange(start, end - start).Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToList();
+            return ReadNumbers(tokens, start, end - start).ToList();
         }
 
         private static double[] ReadNumbers(List<string> tokens, int from, int count)
