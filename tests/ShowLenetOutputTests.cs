@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ShowLenetOutput;
 using Xunit;
@@ -38,7 +39,7 @@ namespace Tests
             // 3 splits of [batches, expected labels]; a batch holds 2 layers and the predicted labels.
             var o = LenetOutput.FromFile(Dump("lenet2d.txt"));
             Assert.Equal(3, o.Dimension);
-            Assert.Equal(new double[] { 1, 0 }, o[0][1].Value);
+            Assert.Equal(new double[] { 1, 0, 1 }, o[0][1].Value);
             Assert.Equal(new double[] { 1, 1 }, o[0][0][0][2].Value);
             var layer1 = o[0][0][0][1];
             Assert.Equal(2, layer1.Dimension);
@@ -55,7 +56,7 @@ namespace Tests
         {
             var dump = Dump("lenet2d.txt");
             var faces = Path.Combine(Path.GetDirectoryName(dump), "faces2d.py");
-            File.WriteAllText(faces, "   train=[\n   [ #alice_m\n   [ #bob\n   validate=[\n   [ #carol\n   test=[\n   [ #dave_m\n");
+            File.WriteAllText(faces, "   train=[\n   [ #alice_m\n   [ #bob\n   [ #erin\n   validate=[\n   [ #carol\n   test=[\n   [ #dave_m\n");
             using (var f = new MainForm())
             {
                 f.Show();
@@ -68,14 +69,18 @@ namespace Tests
             var p0 = Path.Combine(Path.GetDirectoryName(dump), "p0");
             var page = File.ReadAllText(Path.Combine(p0, "index.htm"));
             Assert.Contains("<h1>training set</h1>", page);
-            Assert.Contains("alice_m", page);
-            Assert.Contains("bob", page);
+            // The training split comes in batches of 2 and 1: each sample's row, under its name, shows its own maps.
+            var rows = page.Split(new[] { "<tr><td colspan='5'>" }, StringSplitOptions.None).Skip(1).ToArray();
+            Assert.Equal(new[] { "alice_m", "bob", "erin" }, rows.Select(r => r.Substring(0, r.IndexOf('<'))));
+            for (int n = 0; n < 3; n++)
+                Assert.Equal(new[] { n, n, n }, Regex.Matches(rows[n], "src='img([0-9]+)_l").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
+            Assert.Equal(3, Enumerable.Range(0, 3).Select(n => Convert.ToBase64String(File.ReadAllBytes(Path.Combine(p0, "img" + n + "_l0_f0.png")))).Distinct().Count());
             Assert.Contains("Model label: 0<br /> <> <br />Network's output: 1", page);
-            Assert.Contains("OK 1 / 2 &rarr; error=50%", page);
+            Assert.Contains("OK 2 / 3 &rarr; error=33.33%", page);
             Assert.Contains("carol", File.ReadAllText(Path.Combine(Path.GetDirectoryName(dump), "p1", "index.htm")));
             Assert.Contains("OK 2 / 2 &rarr; error=0%", File.ReadAllText(Path.Combine(Path.GetDirectoryName(dump), "p1", "index.htm")));
             // Layer 0 has 2 maps of 4x4: a PNG each. Layer 1 has 20 maps of 2x2: tiled 3 a row into one PNG.
-            foreach (var png in new[] { "img0_l0_f0.png", "img0_l0_f1.png", "img1_l0_f1.png" })
+            foreach (var png in new[] { "img0_l0_f0.png", "img0_l0_f1.png", "img2_l0_f1.png" })
             {
                 Assert.Contains("src='" + png + "'", page);
                 using (var b = new Bitmap(Path.Combine(p0, png)))

@@ -84,7 +84,7 @@ namespace ShowLenetOutput
         }
         /// <summary>
         /// Produces partdir/index.htm. faceindex counts samples across all batches, so it also
-        /// indexes lo1's labels and the face names.
+        /// indexes lo1's labels, the face names and the image files.
         /// </summary>
         private static void ProcessSet(LenetOutput lenetOutput, string partdir, string setname, int setindex)
         {
@@ -116,7 +116,7 @@ namespace ShowLenetOutput
                     {
                         string orl = "";
                         if (setindex < faceNames.Count && faceindex < faceNames[setindex].Count) orl = faceNames[setindex][faceindex];
-                        sw.WriteLine("<tr><td cellspan='5'>" + orl + "</td></tr>");
+                        sw.WriteLine("<tr><td colspan='5'>" + orl + "</td></tr>");
                         sw.WriteLine("<tr>");
                         // now we need to loop from 0 to ftMaps[0].Dimension, each ftMap[dim][dim]), e.g. 25 12x12
                         int c = 0; // count <td>'s till end of row
@@ -158,7 +158,7 @@ namespace ShowLenetOutput
                                     // are tiled into one image to keep the file count down.
                                     if (fmap.Dimension < 20) // adjust so that folder of faces have a limit of file count
                                     {
-                                        var u = ProcessPicture(featuremap, j + i * layerMap.Dimension, layerI, fmapi, partdir);
+                                        var u = ProcessPicture(featuremap, faceindex, layerI, fmapi, partdir);
                                         sw.WriteLine("<img src='" + u + "' alt='Image " + faceindex + " layer " + layerI + " feature map " + fmapi + "'/>");
                                         if (fmapi % cols[layerI] == cols[layerI] - 1) sw.WriteLine("<br/>"); // two rows
                                     }

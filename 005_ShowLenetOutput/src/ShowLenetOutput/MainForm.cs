@@ -59,7 +59,11 @@ namespace ShowLenetOutput
             if (lbPages.SelectedItem == null) return;
             try
             {
-                System.Diagnostics.Process.Start((string)lbPages.SelectedItem);
+                var page = (string)lbPages.SelectedItem;
+                // Mono refuses to start a document that is not executable; xdg-open is Unix's opener.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + page + "\"") { UseShellExecute = false });
+                else System.Diagnostics.Process.Start(page);
             }
             catch (Exception ex)
             {
