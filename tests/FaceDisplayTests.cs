@@ -161,6 +161,22 @@ namespace Tests
 
                 Click(f, "btnClearSelection");
                 Assert.Empty(filter.TrianglesOfInterest);
+
+                // Another model: no vertex classes of the first, and the direct box a fresh window builds on it.
+                var second = Path.Combine(ImagePaddingTests.NewDir(), "second.wrl");
+                File.WriteAllText(second, File.ReadAllText(SamplePath).Replace("0.5955", "0.9"));
+                f.OpenModel(second);
+                Assert.Empty(filter.VerticesClustered);
+                Click(f, "btnDirect");
+                using (var fresh = new MainForm(second))
+                {
+                    fresh.Show();
+                    ((GrayBoxDirect)Settings(fresh, 3)).Clustered = true;
+                    Click(fresh, "btnDirect");
+                    Assert.Equal(Find<Label>(fresh, "lblStatus").Text, Find<Label>(f, "lblStatus").Text);
+                    Func<MainForm, string> saved = w => { var file = Path.Combine(ImagePaddingTests.NewDir(), "box.3d"); w.SaveBox(file); return File.ReadAllText(file); };
+                    Assert.Equal(saved(fresh), saved(f));
+                }
             }
         }
     }

@@ -40,6 +40,10 @@ namespace FaceDisplay
         GLGrayBox glGrayBox = new GLGrayBox();
 
         TrainDataFilter filter = new TrainDataFilter();
+        /// <summary>
+        /// The open model's data that Use filtered data handed on; null until then.
+        /// </summary>
+        FullFlexTrainData filteredData;
         GLBasicSOM glSom;
 
         /// <summary>
@@ -107,9 +111,12 @@ namespace FaceDisplay
                 allTriangles = Enumerable.Range(0, model.Triangles.Count).ToList();
                 fullFlexData = ModelTrainDataExtractor.ExtractFullFlex(model);
                 foreach (var factory in ANNFactoryRegistry.Instance.Factories.Values) factory.FullFlexData = fullFlexData;
-                // The selector map of the previous data does not fit the new data.
+                // The selector map, vertex classes and filtered data of the previous data do not
+                // fit the new data.
                 filter.Reset();
                 filter.InputData = fullFlexData;
+                filter.VerticesClustered.Clear();
+                filteredData = null;
                 if (drawable != null) drawable.Dispose();
                 if (glSom != null) glSom.Dispose();
                 ann = null;
@@ -245,7 +252,7 @@ namespace FaceDisplay
         {
             try
             {
-                direct.PrepareDirect(filter.OutputData ?? fullFlexData, model, 0.5, direct.Clustered);
+                direct.PrepareDirect(filteredData ?? fullFlexData, model, 0.5, direct.Clustered);
                 box = direct;
                 cbGrayBox.Checked = true;
                 lblStatus.Text = direct.Classes + " classes";
@@ -298,7 +305,7 @@ namespace FaceDisplay
         {
             try
             {
-                Factory.FullFlexData = filter.ProcessData();
+                Factory.FullFlexData = filteredData = filter.ProcessData();
                 lblStatus.Text = "Filtered data: " + string.Join(", ", Factory.FullFlexData.DimensionNames);
             }
             catch (Exception ex)
