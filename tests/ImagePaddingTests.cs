@@ -146,6 +146,9 @@ namespace Tests
             using (var f = new ImagePadding.MainForm())
             {
                 f.Show();
+                // With no existing file listed there is no folder to write to: nothing happens.
+                Click(f, Path.Combine(dir, "missing.bmp"), "btnPython2D");
+                Assert.False(File.Exists(Path.Combine(dir, "faces2d.py")));
                 Click(f, string.Join(Environment.NewLine, files), "btnPython2D");
             }
             var script = Path.Combine(dir, "faces2d.py");
@@ -170,6 +173,7 @@ namespace Tests
             using (var f = new ImagePadding.MainForm())
             {
                 f.Show();
+                Click(f, "", "btnPython3D");
                 Click(f, string.Join(Environment.NewLine, files), "btnPython3D");
             }
             var script = Path.Combine(dir, "faces3d.py");

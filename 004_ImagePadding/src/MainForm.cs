@@ -48,9 +48,9 @@ namespace ImagePadding
         }
         private void PadFile(string inputf, string outputf, int width, int height)
         {
-            Image imgg = Image.FromFile(inputf);
             // The new bitmap is created at the target size from the source, then cleared to black,
             // so only the centred copy survives.
+            using (Image imgg = Image.FromFile(inputf))
             using (Bitmap img = new Bitmap(imgg, width, height))
             {
                 using (Graphics imgout = Graphics.FromImage(img))
@@ -60,7 +60,7 @@ namespace ImagePadding
                     // larger, which crops it evenly on both sides.
                     imgout.DrawImageUnscaled(imgg, (width - imgg.Width) / 2, (height - imgg.Height) / 2);
                 }
-                img.Save(outputf);
+                img.Save(outputf, System.Drawing.Imaging.ImageFormat.Bmp);
             }
         }
         private void btnPad_Click(object sender, EventArgs e)
@@ -79,7 +79,7 @@ namespace ImagePadding
                     // so the default "$dir\padded" writes next to each source; backslashes are
                     // folder separators on every system.
                     outdir = outdir.Replace("$dir", Path.GetDirectoryName(file));
-                    outdir = outdir.Replace("\\\\", "\\");
+                    outdir = outdir.Substring(0, 1) + outdir.Substring(1).Replace("\\\\", "\\");
                     outdir = outdir.Replace('\\', Path.DirectorySeparatorChar);
                     if(!Directory.Exists(outdir)) Directory.CreateDirectory(outdir);
                     // Output is always saved as .bmp with the input's base name, so inputs
@@ -196,7 +196,8 @@ namespace ImagePadding
             int height = (int)numericUpDownHeight.Value;
             var dirname1 = tbFiles.Lines.Where(l => File.Exists(l)).ToArray();
             // The script is written into the folder of the last existing file listed; with no
-            // existing lines Last() throws.
+            // existing lines nothing is written.
+            if (dirname1.Length == 0) return;
             string targetfile = Path.Combine(Path.GetDirectoryName(dirname1.Last()), "faces2d.py");
             FilesToPython2D(dirname1, width, height, targetfile, true);
         }
@@ -341,6 +342,7 @@ namespace ImagePadding
         private void btnPython3D_Click(object sender, EventArgs e)
         {
             var filenamesuf = tbFiles.Lines.Where(f => File.Exists(f)).ToArray();
+            if (filenamesuf.Length == 0) return;
             string targetfile = Path.Combine(Path.GetDirectoryName(filenamesuf.Last()), "faces3d.py");
             FilesToPython3D(filenamesuf, targetfile, true);
         }
@@ -422,11 +424,12 @@ namespace ImagePadding
                 {
                     size = 32;
                     height = 32;
+                    int parsed;
                     if (badges.Length >= 5) {
-                        Int32.TryParse(badges[4], out size);
+                        if (Int32.TryParse(badges[4], out parsed)) size = parsed;
                         height = size;
                     }
-                    if(badges.Length >= 6) Int32.TryParse(badges[5], out height);
+                    if(badges.Length >= 6 && Int32.TryParse(badges[5], out parsed)) height = parsed;
 
                     string outfile = Path.Combine(Path.GetDirectoryName(i), "pad."+Path.GetFileNameWithoutExtension(i)+".bmp");
                     PadFile(i, outfile, size, height);
