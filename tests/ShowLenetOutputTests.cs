@@ -97,6 +97,15 @@ namespace Tests
                 Assert.Equal(Color.FromArgb(0, 0, 0, 0), tiled.GetPixel(2, 2));
                 Assert.Equal(255, tiled.GetPixel(5, 5).A);
             }
+
+            // One sample with 20 maps of 4x4: the tiled layer takes as many columns as keep it within 400 px high.
+            Func<int, string, string> list = (n, item) => "x\n" + n + "\n" + string.Concat(Enumerable.Repeat(item, n));
+            var label = "x\n1\n[]\n1\n";
+            var tall = Path.Combine(ImagePaddingTests.NewDir(), "tall.txt");
+            File.WriteAllText(tall, list(1, "x\n2\n" + list(1, "x\n2\n" + list(1, list(20, list(4, "x\n4\n[]\n0 1 0 1\n"))) + label) + label));
+            Lenet2dProcessor.Process(LenetOutput.FromFile(tall), Path.GetDirectoryName(tall), null);
+            using (var tiled = new Bitmap(Path.Combine(Path.GetDirectoryName(tall), "p0", "img0_l0.png")))
+                Assert.Equal(new Size(60, 300), tiled.Size);
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace Rendering
         public int list = 0;
 
         static bool ListStarted = false;
+        static GLDisplayList startedBy = null;
         public void Begin()
         {
             // An unfinished recording, possibly from another instance, is closed and that
@@ -20,13 +21,17 @@ namespace Rendering
             if (ListStarted)
             {
                 GL.EndList();
-                GL.DeleteLists(list, 1);
+                GL.DeleteLists(startedBy.list, 1);
+                startedBy.list = 0;
                 ListStarted = false;
             }
+            // A list recorded earlier by this instance is replaced, so it is deleted too.
+            if (list > 0) GL.DeleteLists(list, 1);
 
             list = GL.GenLists(1);
             assigned = true;
             GL.NewList(list, ListMode.Compile);
+            startedBy = this;
             ListStarted = true;
         }
         public void End()

@@ -137,11 +137,11 @@ namespace ShowLenetOutput
                             int xdim = fmap[0][0].Dimension;
                             int ydim = fmap[0].Dimension;
 
-                            // Column counts are sized only from the very first sample, so the row
-                            // height for the whole batch stays within about 400 px.
+                            // Column counts are sized only from the very first sample, so a
+                            // layer's maps stay within about 400 px high.
                             if (i == 0 && j == 0)
                             {
-                                while (ftMaps[0].Dimension * (ydim + 2) * imgzoom > 400 * cols[layerI]) cols[layerI]++;
+                                while (fmap.Dimension * (ydim + 2) * imgzoom > 400 * cols[layerI]) cols[layerI]++;
                             }
                             string fileName = Path.Combine(partdir, "img" + faceindex + "_l" + layerI + ".png");
 
