@@ -73,13 +73,16 @@ namespace Rendering {
 					Triangle t = faceModel.Triangles[i];
 					double gray = 0;
 					// Every triangle must map to a cluster index below GrayValues.Length;
-					// otherwise this throws while the list is still being recorded, and lighting
-					// stays disabled.
+					// otherwise the triangles and the list are closed and lighting turned back on
+					// before this throws.
 					if (gf.TriangleToCluster.ContainsKey(i) && gf.GrayValues.Length > gf.TriangleToCluster[i]) {
 						gray = gf.GrayValues[gf.TriangleToCluster[i]];
 					}
 					else {
 						gray = 0;
+						GL.End();
+						verticesList.End();
+						GL.Enable(EnableCap.Lighting);
 						throw new Exception("Triangle not clustered!");
 					}
 					

@@ -16,22 +16,26 @@ namespace Rendering
         /// Static because GL allows only one list under compilation at a time across all instances.
         /// </summary>
         static bool ListStarted = false;
+        static GLDisplayList startedBy = null;
 
         public void Begin()
         {
-            // An unfinished compile, from any instance, is closed and deleted before a new one
-            // starts; list still holds this instance's id, so another instance's list may be the
-            // one deleted.
+            // An unfinished compile, from any instance, is closed and that instance's list is
+            // deleted before a new one starts.
             if (ListStarted)
             {
                 GL.EndList();
-                GL.DeleteLists(list, 1);
+                GL.DeleteLists(startedBy.list, 1);
+                startedBy.list = 0;
                 ListStarted = false;
             }
+            // A list compiled earlier by this instance is replaced, so it is deleted too.
+            if (list > 0) GL.DeleteLists(list, 1);
 
             list = GL.GenLists(1);
             assigned = true;
             GL.NewList(list, ListMode.Compile);
+            startedBy = this;
 
             ListStarted = true;
         }

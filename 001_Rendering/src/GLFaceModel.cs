@@ -67,9 +67,8 @@ namespace Rendering
             
             if (System.IO.File.Exists(textureFilename)) 
             {
-                System.Drawing.Image image = System.Drawing.Image.FromFile(textureFilename);
-
-                texture = new Bitmap(image);
+                using (System.Drawing.Image image = System.Drawing.Image.FromFile(textureFilename))
+                    texture = new Bitmap(image);
 
                 textureId = GL.GenTexture();
 
@@ -243,8 +242,8 @@ namespace Rendering
             defuse.R = (float) (FaceModel.DiffuseColor.R / 255.0);
             defuse.G = (float) (FaceModel.DiffuseColor.G / 255.0);
             defuse.B = (float) (FaceModel.DiffuseColor.B / 255.0);
-            // Transparency is used directly as diffuse alpha.
-            defuse.A = FaceModel.Transparency;
+            // Transparency 0 is opaque, so the diffuse alpha is one minus it.
+            defuse.A = 1 - FaceModel.Transparency;
 
             OpenTK.Graphics.Color4 specular = new OpenTK.Graphics.Color4();
             specular.R = (float) (FaceModel.SpecularColor.R / 255.0);
