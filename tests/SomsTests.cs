@@ -104,6 +104,8 @@ namespace Tests
             Assert.Equal(30, gnn.V.Count);
             Assert.True(steps.Count < 100 && steps.Last() == gnn.Step);
             Assert.All(gnn.V, v => Assert.True(v.E.Count > 0));
+            // Each vertex's oldest edge stands first, where the winner looks for edges past AlphaMax.
+            Assert.All(gnn.V, v => Assert.Equal(v.E.Max(e => e.Age), v.E[0].Age));
 
             foreach (var fromComponent in new[] { false, true })
             {
@@ -164,6 +166,7 @@ namespace Tests
             Assert.Equal(1.0, cl.CalcAccuracy(new HashSet<int>(Enumerable.Range(0, 180)), data.V), 6);
             Assert.True(cl.CalcAccuracy(left, data.V) < 1);
 
+            var weights = som.W.Cast<double[]>().Select(w => (double[])w.Clone()).ToList();
             var clusters = new SOMClassify(som) { MinClusters = 3 };
             clusters.AutoClassify();
             Assert.Equal(0, clusters.CalcError(data.V, clusters, data.V), 6);
@@ -172,6 +175,26 @@ namespace Tests
             Assert.Equal(1, two.Classes);
             Assert.Equal(0, clusters.CalcError(data.V, two, data.V), 6);
             Assert.True(two.CalcError(data.V, clusters, data.V) > 0);
+            // Clustering leaves the neurons where they are.
+            Assert.Equal(weights, som.W.Cast<double[]>());
+
+            // A hand-set 3 x 1 map: one input at the first neuron, 20 at each of the others.
+            var map = new BasicSOM(SOMInput.Raw3D, 3, 3, 1, 10);
+            var points = new List<double[]>();
+            for (int x = 0; x < 3; x++)
+            {
+                map.W[x, 0] = new[] { x / 2.0, x / 2.0, x / 2.0 };
+                for (int i = 0; i < (x == 0 ? 1 : 20); i++) points.Add(new[] { x / 2.0, x / 2.0, x / 2.0 + i * 0.001 });
+            }
+            map.DefaultInput = new TrainData { V = points.ToArray() };
+            map.Precache(points.ToArray());
+            // The light first cluster has no lower neighbour to fold into: the lone input keeps its own class.
+            var three = new SOMClassify(map) { MinClusters = 3 };
+            three.AutoClassify();
+            Assert.Equal(3, three.Classes);
+            Assert.Equal(3, points.Select(three.InputVectorToClass).Distinct().Count());
+            // The middle neuron is half selected: its 20 inputs' share counts at 2 (0.5 - ln 2).
+            Assert.Equal((21 + 20 * 2 * (0.5 - Math.Log(2))) / 41, three.CalcAccuracy(new HashSet<int>(Enumerable.Range(1, 10)), map.DefaultInput.V), 9);
         }
 
         /// <summary>Triangles left of the middle in cluster 0 (gray 0.2), the others in cluster 1 (gray 0.9).</summary>
@@ -280,6 +303,11 @@ namespace Tests
             Assert.Equal(7, filter.SelectedDimensions.Count(d => d));
             Assert.NotEmpty(filter.TrianglesClustered);
             Assert.DoesNotContain(filter.TrianglesClustered, nose.Contains);
+            // New input data is placed on the kept selector map, where the selection again clusters its neighbours.
+            filter.InputData = ModelTrainDataExtractor.ExtractFullFlex(m);
+            filter.Select(nose);
+            filter.ProcessData();
+            Assert.NotEmpty(filter.TrianglesClustered);
             filter.PerformDetection();
             Assert.Equal(6, filter.SelectedDimensions.Count(d => d));
             filter.DeSelect(nose);

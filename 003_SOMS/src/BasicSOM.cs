@@ -37,7 +37,7 @@ namespace SOMS
         public static int[] dyR = new int[] { 0, -1, 0, 1 };
 
         /// <summary>Смещения для шестиугольной топологии</summary>
-        public static int[] dyH = new int[] { -1, 0, -1, 1, 0, 1 };
+        public static int[] dyH = new int[] { 1, 0, -1, 1, 0, -1 };
 
         #endregion
 
@@ -283,8 +283,9 @@ namespace SOMS
             LearningParamMinimum = 0.01;
 
             //Адаптация настроек параметров под размер сетки
-            double radius = Math.Max(width, height) / 2;
-            // The radius above is half the larger side, using integer division: 21 x 15 gives 10.
+            double radius = Math.Max(1, Math.Max(width, height) / 2);
+            // The radius above is half the larger side, using integer division, and at least 1:
+            // 21 x 15 gives 10.
             // An InitialRadius of 1 spreads the initial grid over the unit square.
             InitialRadius = 1;
             // Corner winners get 81 times and border winners 9 times the online step, which is
@@ -481,8 +482,8 @@ namespace SOMS
                     for (int d = 0; d < Dimension; d++)
                     {
                         newNeurons[winner.X, winner.Y, d] += piece[d];
-                        lastError += Input.Metric(W[winner.X, winner.Y], piece);
                     }
+                    lastError += Input.Metric(W[winner.X, winner.Y], piece);
                 }
 
                 //проходимся по всем возможным нейронам
@@ -582,6 +583,7 @@ namespace SOMS
                 // narrowing from the second epoch.
                 ReasonableSearchDistance = CurrentMaxSearchDistance + 5;
 
+                LastError = lastError;
                 NextIteration();
             }
             return lastError;
@@ -637,6 +639,7 @@ namespace SOMS
 
                 ReasonableSearchDistance = CurrentMaxSearchDistance + 5;
 
+                LastError = lastError;
                 NextIteration();
             }
             return lastError;

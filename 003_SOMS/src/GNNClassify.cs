@@ -44,7 +44,7 @@ namespace SOMS {
             }
 
             //normalizace podle frekvence
-            for (int i = 0; i < freq.Length; i++) freq[i] /= GNN.DefaultInput.V.Length*Math.PI*2.0;
+            for (int i = 0; i < freq.Length; i++) freq[i] /= GNN.DefaultInput.V.Length;
 
             List<cluster> cls = new List<cluster>();
 
@@ -100,7 +100,7 @@ namespace SOMS {
             }
 
             //OutlierElimination + reassigning
-            for (int i = cls.Count-1; i >= 0; i--)
+            for (int i = cls.Count-1; i > 0; i--)
             {
                 // A single-neuron cluster holding less than a tenth of an even share is folded
                 // into the nearest cluster with a lower index. The cluster at index 0 is never
@@ -118,8 +118,6 @@ namespace SOMS {
                         }
                     }
 
-                    // With no candidate, a keeps a value from earlier code, so that index is
-                    // merged into instead.
                     cls[a].combine(cls[i], metric);
                     cls[i] = cls[cls.Count - 1];
                     cls.RemoveAt(cls.Count - 1);

@@ -383,12 +383,14 @@ namespace SOMS
             */
             // A legjobban illeszkedő vertex összes élét age+1-re állítuk
             int i = 0;
-            // The winner's edges are aged in place. Their heap order is not updated here, because
-            // all of them grow by the same amount.
+            // The winner's edges are aged in place. Their order in the winner's heap holds, because
+            // all of them grow by the same amount; each is re-sifted in its neighbour's heap.
             for (; i < V[center].E.Count; i++)
             {
                 Edge e = V[center].E[i];
                 e.Age += 1;
+                Heap<Edge> oppE = e.Opposite(V[center]).E;
+                oppE.Decreased(oppE.IndexOf(e));
             }
 
             /* 

@@ -226,12 +226,12 @@ namespace SOMS
 		    {
                 cls[de.Value.X,de.Value.Y] +=  1;
 		    }
-            // Every cell is divided by the same constant, so the hit ratios between neurons are
-            // unchanged. Only the absolute weight scale, which the light-cluster threshold below
-            // compares against, is affected.
+            // Every cell is divided by the input count, so each weight is the neuron's share of
+            // the inputs, which the light-cluster threshold below compares with a tenth of an
+            // even share.
             for(int i = 0; i < SOM.Width; i++)
                 for(int j = 0; j < SOM.Height; j++)
-                    cls[i,j] /= (SOM.DefaultInput.V.Length * Math.PI * 2);
+                    cls[i,j] /= SOM.DefaultInput.V.Length;
 
             var fnd = new List<cluster>();
             for(int i=0;i<SOM.Width;i++)
@@ -291,13 +291,12 @@ namespace SOMS
             }
 
             // remove too low clusters
-            for(int i = fnd.Count -1; i >= 0; --i)
+            for(int i = fnd.Count -1; i > 0; --i)
                 if(fnd[i].inppos.Count == 1 && fnd[i].sumW < 0.1/(SOM.Width*SOM.Height))
                 {
                     best = double.MaxValue;
-                    // Only clusters with a lower index are searched. For i == 0 no candidate
-                    // exists, so rei keeps a stale value from earlier and the cluster may merge
-                    // with itself.
+                    // Only clusters with a lower index are searched, so the cluster at index 0,
+                    // which has no candidate, is never folded.
                     for(int j = 0; j < i; ++j)
                     {
                         double d = fnd[i].distance(fnd[j], SOM.DefaultInput.Metric);
@@ -462,13 +461,13 @@ namespace SOMS
                     else
                     {
                         // For a mixed neuron this is (p ln p + (1-p) ln(1-p) + 0.5)*2 times its
-                        // share. With p=0.5 it gives (−0.693+0.5)*2, about −0.386 per share, so
-                        // the score can go negative.
+                        // share of all inputs. With p=0.5 it gives (−0.693+0.5)*2, about −0.386
+                        // per share, so the score can go negative.
                         double proba = (double)test[i, j] / (double)total[i, j];
                         ret += 
                             (proba * Math.Log(proba) +
                             (1-proba) * Math.Log(1-proba) + 0.5
-                            ) * 2 * sz;
+                            ) * 2 * total[i, j] * sz;
                     }
                 }
             return ret;

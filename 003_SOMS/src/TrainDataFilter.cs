@@ -22,7 +22,7 @@ namespace SOMS
                 _InputData = value;
                 // Setting the input resizes SelectedDimensions, but only when the dimension count
                 // changes. Both triangle sets are always cleared, and an existing FilterSOM is
-                // re-precached against the new vectors.
+                // re-precached against the new vectors projected on SelectedDimensions.
                 InputUpdated();
             }
         }
@@ -104,7 +104,8 @@ namespace SOMS
             TrianglesClustered.Clear();
             if (FilterSOM != null)
             {
-                FilterSOM.Precache(InputData.V);
+                projectedInputs = InputsProjection(InputData.V, SelectedDimensions);
+                FilterSOM.Precache(projectedInputs);
             }
         }
 
@@ -411,13 +412,13 @@ namespace SOMS
                 SOMClassify newCl;
                 if (selinputs.Length > 0)
                 {
-                    ErrorRate = 1 - aktError;
                     var nowInputs = InputsProjection(selinputs, dims);
                     newCl = new SOMClassify(newSom, nowInputs);
                     // The accuracy is measured with the new classifier against the new data's
                     // vectors, and aktError is updated in the same expression. The distortion is
                     // the drop from the starting accuracy.
                     distortion = myAccuracy - (aktError = newCl.CalcAccuracy(idxListForError, nextStepData.V));
+                    ErrorRate = 1 - aktError;
                 }
                 else
                 {
