@@ -293,6 +293,11 @@ namespace Tests
             Assert.Equal(6, output.Dimensions);
             Assert.Equal(new[] { "X-axis", "Y-axis", "Z-axis" }, output.DimensionNames.Take(3));
             Assert.Equal(filter.InputData.V[40][1], output.V[40][1]);
+            // Run down to three dimensions, the kept set is that of the last accepted map.
+            filter.SelectionSteps = 10;
+            filter.PerformDetection();
+            Assert.Equal(3, filter.FilterSOM.Dimension);
+            Assert.Equal(3, filter.SelectedDimensions.Count(d => d));
 
             // With a selection (around the nose) the accuracy on it decides; the neighbours it shares neurons with are clustered.
             filter = new TrainDataFilter { SelectorSOMWidth = 6, SelectorSOMHeight = 6, SelectorSOMSteps = 10, MaxDistortion = 10, SelectionSteps = 1 };

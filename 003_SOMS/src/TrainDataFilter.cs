@@ -370,8 +370,8 @@ namespace SOMS
             // is used up.
             while (distortion < MaxDistortion && dimIndices.Count > 3 && !forcedStop)
             {
-                // The mask is published before the next removal. When the loop ends,
-                // SelectedDimensions therefore holds the set before the final removal attempt.
+                // The mask is published before the next removal and again when a removal is
+                // adopted, so SelectedDimensions always holds the set of the accepted SOM.
                 for (int j = 0; j < dims.Length; j++) SelectedDimensions[j] = dims[j];
 
                 if (selinputs.Length > 0)
@@ -436,6 +436,7 @@ namespace SOMS
                 // that dimension. The loop condition then ends the run on this distortion.
                 if (distortion < MaxDistortion)
                 {
+                    for (int j = 0; j < dims.Length; j++) SelectedDimensions[j] = dims[j];
                     projectedInputs = nextStepData.V;
                     aktual = newSom;
                     aktClass = newCl;
