@@ -306,6 +306,10 @@ namespace Tests
             filter.Select(nose);
             filter.PerformDetection();
             Assert.Equal(7, filter.SelectedDimensions.Count(d => d));
+            // The error rate is that of the reduced map, classified by the selection's projected vectors.
+            var picked = new HashSet<int>(nose.SelectMany(t => filter.InputData.TriangleToInputs(t)));
+            var onMap = new SOMClassify(filter.FilterSOM, picked.Select(i => (double[])filter.FilterSOM.DefaultInput.V[i].Clone()).ToArray());
+            Assert.Equal(1 - onMap.CalcAccuracy(picked, filter.FilterSOM.DefaultInput.V), filter.ErrorRate, 9);
             Assert.NotEmpty(filter.TrianglesClustered);
             Assert.DoesNotContain(filter.TrianglesClustered, nose.Contains);
             // New input data is placed on the kept selector map, where the selection again clusters its neighbours.
