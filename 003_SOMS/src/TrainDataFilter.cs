@@ -370,10 +370,6 @@ namespace SOMS
             // is used up.
             while (distortion < MaxDistortion && dimIndices.Count > 3 && !forcedStop)
             {
-                // The mask is published before the next removal and again when a removal is
-                // adopted, so SelectedDimensions always holds the set of the accepted SOM.
-                for (int j = 0; j < dims.Length; j++) SelectedDimensions[j] = dims[j];
-
                 if (selinputs.Length > 0)
                     CalculateFeatureImportance(aktual, idxListForError, dims, dimIndices);
                 else
@@ -436,6 +432,8 @@ namespace SOMS
                 // that dimension. The loop condition then ends the run on this distortion.
                 if (distortion < MaxDistortion)
                 {
+                    // dims starts as a copy of SelectedDimensions, and the mask is published only
+                    // when a removal is adopted, so it always holds the set of the accepted SOM.
                     for (int j = 0; j < dims.Length; j++) SelectedDimensions[j] = dims[j];
                     projectedInputs = nextStepData.V;
                     aktual = newSom;
