@@ -36,7 +36,7 @@ namespace ImagePadding
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.tbTargetDir = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnSelect = new System.Windows.Forms.Button();
             this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
             this.btnPad = new System.Windows.Forms.Button();
             this.btnPython2D = new System.Windows.Forms.Button();
@@ -86,8 +86,8 @@ namespace ImagePadding
             this.tbFiles.Name = "tbFiles";
             this.tbFiles.Size = new System.Drawing.Size(408, 182);
             this.tbFiles.TabIndex = 3;
-            this.tbFiles.DragDrop += new System.Windows.Forms.DragEventHandler(this.textBox1_DragDrop);
-            this.tbFiles.DragOver += new System.Windows.Forms.DragEventHandler(this.textBox1_DragOver);
+            this.tbFiles.DragDrop += new System.Windows.Forms.DragEventHandler(this.tbFiles_DragDrop);
+            this.tbFiles.DragOver += new System.Windows.Forms.DragEventHandler(this.tbFiles_DragOver);
             // 
             // label2
             // 
@@ -115,15 +115,15 @@ namespace ImagePadding
             this.tbTargetDir.TabIndex = 6;
             this.tbTargetDir.Text = "$dir\\padded";
             // 
-            // button1
+            // btnSelect
             // 
-            this.button1.Location = new System.Drawing.Point(345, 25);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 7;
-            this.button1.Text = "Select";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnSelect.Location = new System.Drawing.Point(345, 25);
+            this.btnSelect.Name = "btnSelect";
+            this.btnSelect.Size = new System.Drawing.Size(75, 23);
+            this.btnSelect.TabIndex = 7;
+            this.btnSelect.Text = "Select";
+            this.btnSelect.UseVisualStyleBackColor = true;
+            this.btnSelect.Click += new System.EventHandler(this.btnSelect_Click);
             // 
             // btnPad
             // 
@@ -163,7 +163,7 @@ namespace ImagePadding
             this.Controls.Add(this.btnPython3D);
             this.Controls.Add(this.btnPython2D);
             this.Controls.Add(this.btnPad);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnSelect);
             this.Controls.Add(this.tbTargetDir);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.label2);
@@ -191,7 +191,7 @@ namespace ImagePadding
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.TextBox tbTargetDir;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnSelect;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
         private System.Windows.Forms.Button btnPad;
         private System.Windows.Forms.Button btnPython2D;

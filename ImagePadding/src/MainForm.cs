@@ -28,7 +28,7 @@ namespace ImagePadding
               , "continue" , "finally"  , "is"  , "return"
               , "def" , "for"  , "lambda"  , "try"  };
 
-        private void textBox1_DragDrop(object sender, DragEventArgs e)
+        private void tbFiles_DragDrop(object sender, DragEventArgs e)
         {
             string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
             string newStr = string.Join(Environment.NewLine, files);
@@ -38,7 +38,7 @@ namespace ImagePadding
             else tbFiles.Text = newStr;
         }
 
-        private void textBox1_DragOver(object sender, DragEventArgs e)
+        private void tbFiles_DragOver(object sender, DragEventArgs e)
         {
 
             if (e.Data.GetDataPresent(DataFormats.FileDrop, false))
@@ -50,15 +50,15 @@ namespace ImagePadding
         {
             // The new bitmap is created at the target size from the source, then cleared to black,
             // so only the centred copy survives.
-            using (Image imgg = Image.FromFile(inputf))
-            using (Bitmap img = new Bitmap(imgg, width, height))
+            using (Image source = Image.FromFile(inputf))
+            using (Bitmap img = new Bitmap(source, width, height))
             {
                 using (Graphics imgout = Graphics.FromImage(img))
                 {
                     imgout.Clear(Color.Black);
                     // Offsets centre the source image; they are negative when the source is
                     // larger, which crops it evenly on both sides.
-                    imgout.DrawImageUnscaled(imgg, (width - imgg.Width) / 2, (height - imgg.Height) / 2);
+                    imgout.DrawImageUnscaled(source, (width - source.Width) / 2, (height - source.Height) / 2);
                 }
                 img.Save(outputf, System.Drawing.Imaging.ImageFormat.Bmp);
             }
@@ -90,7 +90,7 @@ namespace ImagePadding
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnSelect_Click(object sender, EventArgs e)
         {
             folderBrowserDialog1.SelectedPath = tbTargetDir.Text;
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
@@ -101,7 +101,7 @@ namespace ImagePadding
         private void FilesToPython2D(string[] files, int width, int height, string targetfile, bool forcedFormat)
         {
             List<int[,]> data = new List<int[,]>();
-            List<int> params_ = new List<int>();
+            List<int> labels = new List<int>();
             List<string> names = new List<string>();
             string last_passed = null;
             foreach (string file in files)
@@ -121,7 +121,7 @@ namespace ImagePadding
                     data.Add(d);
                     string name = Path.GetFileNameWithoutExtension(file);
                     // Label is 1 when the file name ends in "_m" or contains "_m_", else 0.
-                    params_.Add(name.EndsWith("_m") || name.Contains("_m_")?1:0);
+                    labels.Add(name.EndsWith("_m") || name.Contains("_m_")?1:0);
                     names.Add(name);
                 }
             }
@@ -129,8 +129,7 @@ namespace ImagePadding
             // can each get an item; otherwise any nonzero count is written, all as training.
             if (last_passed != null && (data.Count >= 3 || !forcedFormat))
             {
-                string filename = targetfile;
-                using (var sw = new StreamWriter(filename))
+                using (var sw = new StreamWriter(targetfile))
                 {
                     // Split is 70% train, 10% validation, rest test, with integer division: 10
                     // items give 7, 1 and 2; 3 items give 2, 0 raised to 1, and 0 test.
@@ -155,13 +154,13 @@ namespace ImagePadding
                     for (int i = 0; i < data.Count-1; i++)
                     {
                         var old = data[i];
-                        var old_param = params_[i];
+                        var old_label = labels[i];
                         var old_name = names[i];
                         int j = r.Next(data.Count - i);
                         data[i] = data[i + j];
-                        params_[i] = params_[i + j];
+                        labels[i] = labels[i + j];
                         names[i] = names[i + j];
-                        params_[i + j] = old_param;
+                        labels[i + j] = old_label;
                         data[i + j] = old;
                         names[i + j] = old_name;
                     }
@@ -176,15 +175,15 @@ namespace ImagePadding
                         WriteDatumPython2d(sw, data[i], width, height, i==0, names[i]);
                     }
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   trainlbl=["+(string.Join(",",params_.Take(train_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   trainlbl=["+(string.Join(",",labels.Take(train_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   validate=[");
                     for (int i = 0; i < valid_count; i++) WriteDatumPython2d(sw, data[i+train_count], width, height, i==0, names[i+train_count]);
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   vallbl=["+(string.Join(",",params_.Skip(train_count).Take(valid_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   vallbl=["+(string.Join(",",labels.Skip(train_count).Take(valid_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   test=[");
                     for (int i = train_count+valid_count; i < data.Count; i++) WriteDatumPython2d(sw, data[i], width, height, i==train_count+valid_count, names[i]);
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   testlbl=["+(string.Join(",",params_.Skip(train_count+valid_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   testlbl=["+(string.Join(",",labels.Skip(train_count+valid_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   return (N.array(train)/c, trainlbl), (N.array(validate)/c, vallbl), (N.array(test)/c, testlbl)");
                     sw.WriteLine();
                 }
@@ -194,12 +193,12 @@ namespace ImagePadding
         {
             int width = (int)numericUpDownWidth.Value;
             int height = (int)numericUpDownHeight.Value;
-            var dirname1 = tbFiles.Lines.Where(l => File.Exists(l)).ToArray();
+            var existingFiles = tbFiles.Lines.Where(l => File.Exists(l)).ToArray();
             // The script is written into the folder of the last existing file listed; with no
             // existing lines nothing is written.
-            if (dirname1.Length == 0) return;
-            string targetfile = Path.Combine(Path.GetDirectoryName(dirname1.Last()), "faces2d.py");
-            FilesToPython2D(dirname1, width, height, targetfile, true);
+            if (existingFiles.Length == 0) return;
+            string targetfile = Path.Combine(Path.GetDirectoryName(existingFiles.Last()), "faces2d.py");
+            FilesToPython2D(existingFiles, width, height, targetfile, true);
         }
         private void WriteDatumPython2d(StreamWriter sw, int[,] p, int width, int height, bool first, string name)
         {
@@ -243,7 +242,7 @@ namespace ImagePadding
             valueConsts = new Dictionary<double, string>();
             generator = 0;
             List<double[,,]> data = new List<double[,,]>();
-            List<int> params_ = new List<int>();
+            List<int> labels = new List<int>();
             List<string> names = new List<string>();
             string last_passed = null;
             foreach (string file in files)
@@ -266,14 +265,13 @@ namespace ImagePadding
                                 d[x, y, z] = Double.Parse(positions[count++],nfi);
 
                     data.Add(d);
-                    params_.Add(name.EndsWith("_m") || name.Contains("_m_") ? 1 : 0);
+                    labels.Add(name.EndsWith("_m") || name.Contains("_m_") ? 1 : 0);
                     names.Add(name);
                 }
             }
             if (last_passed != null && data.Count >= 3)
             {
-                string filename = output;
-                using (var sw = new StreamWriter(filename))
+                using (var sw = new StreamWriter(output))
                 {
                     int train_count = data.Count*7/10;
                     int valid_count= data.Count / 10;
@@ -292,14 +290,14 @@ namespace ImagePadding
                     for (int i = 0; i < data.Count-1; i++)
                     {
                         var old = data[i];
-                        var old_param = params_[i];
+                        var old_label = labels[i];
                         var old_name = names[i];
                         int j = r.Next(data.Count - i);
                         data[i] = data[i + j];
-                        params_[i] = params_[i + j];
+                        labels[i] = labels[i + j];
                         names[i] = names[i + j];
 
-                        params_[i + j] = old_param;
+                        labels[i + j] = old_label;
                         data[i + j] = old;
                         names[i + j] = old_name;
                     }
@@ -312,7 +310,7 @@ namespace ImagePadding
                         WriteDatumPython3d(sw, data[i], side, i==0, names[i]);
                     }
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   trainlbl=["+(string.Join(",",params_.Take(train_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   trainlbl=["+(string.Join(",",labels.Take(train_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   validate=[");
                     for (int i = 0; i < valid_count; i++)
                     {
@@ -320,7 +318,7 @@ namespace ImagePadding
                         WriteDatumPython3d(sw, data[i + train_count], side, i == 0, names[i + train_count]);
                     }
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   vallbl=["+(string.Join(",",params_.Skip(train_count).Take(valid_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   vallbl=["+(string.Join(",",labels.Skip(train_count).Take(valid_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   test=[");
                     for (int i = train_count+valid_count; i < data.Count; i++)
                     {
@@ -328,7 +326,7 @@ namespace ImagePadding
                         WriteDatumPython3d(sw, data[i], side, i == train_count + valid_count, names[i]);
                     }
                     sw.WriteLine("         ]");
-                    sw.WriteLine("   testlbl=["+(string.Join(",",params_.Skip(train_count+valid_count).Select(x=>x.ToString()).ToArray()))+"]");
+                    sw.WriteLine("   testlbl=["+(string.Join(",",labels.Skip(train_count+valid_count).Select(x=>x.ToString()).ToArray()))+"]");
                     sw.WriteLine("   return (numpy.array(train), trainlbl), (numpy.array(validate), vallbl), (numpy.array(test), testlbl)");
                     sw.WriteLine();
                     foreach (var c in valueConsts)
@@ -341,10 +339,10 @@ namespace ImagePadding
        
         private void btnPython3D_Click(object sender, EventArgs e)
         {
-            var filenamesuf = tbFiles.Lines.Where(f => File.Exists(f)).ToArray();
-            if (filenamesuf.Length == 0) return;
-            string targetfile = Path.Combine(Path.GetDirectoryName(filenamesuf.Last()), "faces3d.py");
-            FilesToPython3D(filenamesuf, targetfile, true);
+            var existingFiles = tbFiles.Lines.Where(f => File.Exists(f)).ToArray();
+            if (existingFiles.Length == 0) return;
+            string targetfile = Path.Combine(Path.GetDirectoryName(existingFiles.Last()), "faces3d.py");
+            FilesToPython3D(existingFiles, targetfile, true);
         }
         private void WriteDatumPython3d(StreamWriter sw, double[,,] p, int side, bool first, string name)
         {
@@ -390,46 +388,46 @@ namespace ImagePadding
                 // generator is a running counter; its value is written little-endian in base 52
                 // over chars, so 0 gives "a", 51 gives "Z", 52 gives "ab".
                 int c = generator++;
-                string reslt = chars[c % chars.Length].ToString();
+                string result = chars[c % chars.Length].ToString();
                 c /= chars.Length;
                 while (c > 0)
                 {
-                    reslt += chars[c % chars.Length].ToString();
+                    result += chars[c % chars.Length].ToString();
                     c /= chars.Length;
                 }
-                string reslt_l = reslt.ToLower();
+                string lowerCase = result.ToLower();
                 // Candidates whose lower-case form is a Python keyword are skipped and the next
                 // counter value is tried, so names like "if" or "in" are never emitted.
-                if (!python_keywords.Contains(reslt_l))
+                if (!python_keywords.Contains(lowerCase))
                 {
-                    valueConsts[p] = reslt;
-                    return reslt;
+                    valueConsts[p] = result;
+                    return result;
                 }
             }
         }
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            var badges = Environment.GetCommandLineArgs();
+            var args = Environment.GetCommandLineArgs();
             // Command-line mode needs type, input and output: "2d" pads the input to width and
             // height (default 32, one value sets both) and writes a training-only script; "3d"
             // converts a .3d file.
-            if (badges.Length >= 4)
+            if (args.Length >= 4)
             {
-                string typ = badges[1];
-                string i = badges[2];
-                string o = badges[3];
+                string typ = args[1];
+                string i = args[2];
+                string o = args[3];
                 int size = 32, height = 32;
                 if (typ == "2d")
                 {
                     size = 32;
                     height = 32;
                     int parsed;
-                    if (badges.Length >= 5) {
-                        if (Int32.TryParse(badges[4], out parsed)) size = parsed;
+                    if (args.Length >= 5) {
+                        if (Int32.TryParse(args[4], out parsed)) size = parsed;
                         height = size;
                     }
-                    if(badges.Length >= 6 && Int32.TryParse(badges[5], out parsed)) height = parsed;
+                    if(args.Length >= 6 && Int32.TryParse(args[5], out parsed)) height = parsed;
 
                     string outfile = Path.Combine(Path.GetDirectoryName(i), "pad."+Path.GetFileNameWithoutExtension(i)+".bmp");
                     PadFile(i, outfile, size, height);
