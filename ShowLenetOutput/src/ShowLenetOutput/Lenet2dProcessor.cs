@@ -114,9 +114,9 @@ namespace ShowLenetOutput
 
                     for (int j = 0; j < ftMaps[0].Dimension; j++)
                     {
-                        string orl = "";
-                        if (setindex < faceNames.Count && faceindex < faceNames[setindex].Count) orl = faceNames[setindex][faceindex];
-                        sw.WriteLine("<tr><td colspan='5'>" + orl + "</td></tr>");
+                        string faceName = "";
+                        if (setindex < faceNames.Count && faceindex < faceNames[setindex].Count) faceName = faceNames[setindex][faceindex];
+                        sw.WriteLine("<tr><td colspan='5'>" + faceName + "</td></tr>");
                         sw.WriteLine("<tr>");
                         // now we need to loop from 0 to ftMaps[0].Dimension, each ftMap[dim][dim]), e.g. 25 12x12
                         int c = 0; // count <td>'s till end of row
@@ -182,15 +182,15 @@ namespace ShowLenetOutput
                         }
 
                         // Labels are stored as doubles and truncated to int before comparing.
-                        var model = (int)ftMaps[ftMaps.Dimension - 1].Value[j];
-                        var answer = (int)lo1.Value[faceindex];
-                        var statis = answer == model ? "green" : "red";
-                        var answc = answer == model ? " = " : " <> ";
+                        var output = (int)ftMaps[ftMaps.Dimension - 1].Value[j];
+                        var label = (int)lo1.Value[faceindex];
+                        var statusColor = label == output ? "green" : "red";
+                        var comparison = label == output ? " = " : " <> ";
 
                         allCount ++;
-                        if (model == answer) correct++;
-                        sampleNames.Add("<span style='color:" + statis + ";'>" + answer + "</span>");
-                        sw.WriteLine("<td style='color: " + statis + ";'>Model label: " + answer + "<br />" + answc + "<br />Network's output: " + model + "</td>");
+                        if (output == label) correct++;
+                        sampleNames.Add("<span style='color:" + statusColor + ";'>" + label + "</span>");
+                        sw.WriteLine("<td style='color: " + statusColor + ";'>Model label: " + label + "<br />" + comparison + "<br />Network's output: " + output + "</td>");
                         sw.WriteLine("</tr>");
                         c++;
                         sw.WriteLine("<tr><td colspan='" + c + "'><hr/></td></tr>");
@@ -202,11 +202,11 @@ namespace ShowLenetOutput
                 sw.WriteLine("</table>");
 
                 sw.WriteLine("<div>");
-                foreach(var sni in sampleNames) sw.WriteLine(sni);
+                foreach(var sampleName in sampleNames) sw.WriteLine(sampleName);
                 sw.WriteLine("</div>");
 
                 // With no samples, 0/0 gives NaN in the error figure.
-                sw.WriteLine("<div>OK " + correct + " / " + allCount + " &rarr; error=" + Math.Round((1 - (double)correct / (double)allCount) * 100, 2) + "%</div>");
+                sw.WriteLine("<div>OK " + correct + " / " + allCount + " &rarr; error=" + Math.Round((1 - (double)correct / allCount) * 100, 2) + "%</div>");
                 sw.WriteLine("</body></html>");
             }
 
@@ -219,49 +219,46 @@ namespace ShowLenetOutput
         /// </summary>
         private static void DrawPicture(Bitmap bmp, int offX, int offY, LenetOutput featuremap)
         {
+            int xdim = featuremap[0].Dimension;
+            int ydim = featuremap.Dimension;
+
+            // Otherwise this relies on the vmin and rng left by the last
+            // CalculateNormalization.
+            if (NormalizePerFeatureMap)
             {
-                int xdim = featuremap[0].Dimension;
-                int ydim = featuremap.Dimension;
-
-                // Otherwise this relies on the vmin and rng left by the last
-                // CalculateNormalization.
-                if (NormalizePerFeatureMap)
-                {
-                    vmin = double.PositiveInfinity;
-                    vmax = double.NegativeInfinity;
-
-                    for (int y = 0; y < xdim; y++)
-                    {
-                        for (int x = 0; x < ydim; x++)
-                        {
-                            vmin = Math.Min(vmin, featuremap[x].Value[y]);
-                            vmax = Math.Max(vmax, featuremap[x].Value[y]);
-                        }
-                    }
-                    rng = vmax - vmin;
-                    // Near-constant maps get range 1, so the division cannot blow up and every
-                    // value maps to 0.
-                    if (rng < 0.00001) rng = 1;
-                }
+                vmin = double.PositiveInfinity;
+                vmax = double.NegativeInfinity;
 
                 for (int y = 0; y < xdim; y++)
                 {
                     for (int x = 0; x < ydim; x++)
                     {
-                        var v = featuremap[x].Value[y];
-                        var v2 = (v - vmin) / rng;
-                        // A value outside vmin..vmax would give a v2 outside 0..1 and wrap when
-                        // cast to byte.
-                        var iv = (byte)(v2 * 255);
-                        for (int dy = 0; dy < imgzoom; dy++)
-                        {
-                            for (int dx = 0; dx < imgzoom; dx++)
-                                bmp.SetPixel(y * imgzoom + dy + offX, x * imgzoom + dx + offY, Color.FromArgb(iv, iv, iv));
-                        }
+                        vmin = Math.Min(vmin, featuremap[x].Value[y]);
+                        vmax = Math.Max(vmax, featuremap[x].Value[y]);
+                    }
+                }
+                rng = vmax - vmin;
+                // Near-constant maps get range 1, so the division cannot blow up and every
+                // value maps to 0.
+                if (rng < 0.00001) rng = 1;
+            }
+
+            for (int y = 0; y < xdim; y++)
+            {
+                for (int x = 0; x < ydim; x++)
+                {
+                    var v = featuremap[x].Value[y];
+                    var v2 = (v - vmin) / rng;
+                    // A value outside vmin..vmax would give a v2 outside 0..1 and wrap when
+                    // cast to byte.
+                    var iv = (byte)(v2 * 255);
+                    for (int dy = 0; dy < imgzoom; dy++)
+                    {
+                        for (int dx = 0; dx < imgzoom; dx++)
+                            bmp.SetPixel(y * imgzoom + dy + offX, x * imgzoom + dx + offY, Color.FromArgb(iv, iv, iv));
                     }
                 }
             }
-
         }
         
         /// <summary>
@@ -276,7 +273,7 @@ namespace ShowLenetOutput
             for (int i = 0; i < image.Dimension; i++)
             {
                 var fm = image[i];
-                for (int y = fm[0].Dimension, ydim = fm.Dimension, ay = 0; ay < y; ay++)
+                for (int xdim = fm[0].Dimension, ydim = fm.Dimension, ay = 0; ay < xdim; ay++)
                 {
                     for (int ax = 0; ax < ydim; ax++)
                     {

@@ -105,16 +105,16 @@ namespace ShowLenetOutput
                 // imageIdx runs across batches and indexes both the labels and the face names.
                 for (int j = 0; j < ftMaps[0].Dimension; j++,imageIdx++)
                 {
-                    string orl = "";
-                    if (setindex < faceNames.Count && imageIdx < faceNames[setindex].Count) orl = faceNames[setindex][imageIdx];
+                    string faceName = "";
+                    if (setindex < faceNames.Count && imageIdx < faceNames[setindex].Count) faceName = faceNames[setindex][imageIdx];
 
-                    var inameList = new NamedList<NamedList<FeatureMap3D>>(imageIdx + " " + orl);
-                    result.Add(inameList);
+                    var sampleList = new NamedList<NamedList<FeatureMap3D>>(imageIdx + " " + faceName);
+                    result.Add(sampleList);
                     // now we need to loop from 0 to ftMaps[0].Dimension, each ftMap[dim][dim]), e.g. 25 12x12
                     for(int layerI = 0; layerI < ftMaps.Dimension - 1 ; layerI++) // not last, that's target output
                     {
-                        var laySetList = new NamedList<FeatureMap3D>("Layer " + layerI);
-                        inameList.Add(laySetList);
+                        var layerList = new NamedList<FeatureMap3D>("Layer " + layerI);
+                        sampleList.Add(layerList);
 
                         var layerMap = ftMaps[layerI];
                         var fmap = layerMap[j];
@@ -128,18 +128,18 @@ namespace ShowLenetOutput
                             CalculateNormalization(fmap, size);
                         }
 
-                        var model = (int)ftMaps[ftMaps.Dimension - 1].Value[j];
-                        var answer = (int)lo1.Value[imageIdx];
+                        var output = (int)ftMaps[ftMaps.Dimension - 1].Value[j];
+                        var label = (int)lo1.Value[imageIdx];
 
                         for(int ftMapI = 0; ftMapI < fmap[0].Dimension; ftMapI++)
                         {
                             var fm3d = new FeatureMap3D();
-                            fm3d.Name = orl;
+                            fm3d.Name = faceName;
                             fm3d.Image = imageIdx;
-                            fm3d.Label = answer;
-                            fm3d.Y = model;
+                            fm3d.Label = label;
+                            fm3d.Y = output;
                             fm3d.Side = size;
-                            fm3d.SideSize = 1.0 / (double)size;
+                            fm3d.SideSize = 1.0 / size;
                             fm3d.Values = new double[size, size, size];
                             fm3d.FeatureMap = ftMapI;
                             for (int layer = 0; layer < size; layer++)
@@ -154,7 +154,7 @@ namespace ShowLenetOutput
                                         fm3d.Values[y, z, layer] = (tempmap[z].Value[y] - vmin) / rng;
                                     }
                             }
-                            laySetList.Add(fm3d);
+                            layerList.Add(fm3d);
                         }
                     }
                 }
