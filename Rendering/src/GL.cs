@@ -79,7 +79,6 @@ namespace Rendering {
 						gray = gf.GrayValues[gf.TriangleToCluster[i]];
 					}
 					else {
-						gray = 0;
 						GL.End();
 						verticesList.End();
 						GL.Enable(EnableCap.Lighting);
@@ -246,8 +245,8 @@ namespace Rendering {
 	/// </summary>
 	public class GLBasicSOM : GLSelectable {
 		GLDisplayList list;
-		SOMS.BasicSOM b;
-		public SOMS.BasicSOM Som { get { return b; } private set { b = value; } }
+		SOMS.BasicSOM som;
+		public SOMS.BasicSOM Som { get { return som; } private set { som = value; } }
 
 		System.Collections.Generic.List<System.Drawing.Point> selectedNeurons = new System.Collections.Generic.List<System.Drawing.Point>();
 		System.Collections.Generic.List<OpenTK.Vector3> selectedNeuronPositions = new System.Collections.Generic.List<OpenTK.Vector3>();
@@ -368,8 +367,8 @@ namespace Rendering {
 	/// </summary>
 	public class GLGNN : GLSelectable {
 		GLDisplayList list;
-		SOMS.GrowingNeuralGas f;
-		public SOMS.GrowingNeuralGas GNN { get { return f; } private set { f = value; } }
+		SOMS.GrowingNeuralGas gnn;
+		public SOMS.GrowingNeuralGas GNN { get { return gnn; } private set { gnn = value; } }
 
 		System.Collections.Generic.List<int> selectedNeurons = new System.Collections.Generic.List<int>();
 		System.Collections.Generic.List<OpenTK.Vector3> selectedNeuronPositions = new System.Collections.Generic.List<OpenTK.Vector3>();
@@ -386,8 +385,7 @@ namespace Rendering {
 			GL.Begin(BeginMode.Lines);
 			GL.Color3(System.Drawing.Color.Red);
 			// Each edge is reached from both of its ends, so it is emitted twice.
-			foreach (var item in gnn.V) {
-				var v = item;
+			foreach (var v in gnn.V) {
 				foreach (var edge in v.E) {
 					var w = edge.Opposite(v);
 					GL.Vertex3(v.W);
@@ -397,8 +395,7 @@ namespace Rendering {
 			GL.End();
 			GL.Begin(BeginMode.Points);
 			GL.Color3(System.Drawing.Color.Green);
-			foreach (var item in gnn.V) {
-				var v = item;
+			foreach (var v in gnn.V) {
 				GL.Vertex3(v.W);
 			}
 			GL.End();
@@ -422,10 +419,7 @@ namespace Rendering {
 				selectedNeurons.AddRange(p);
 				for (int i = 0; i < p.Length; i++) {
 					var W = GNN.V[p[i]].W;
-					float w0 = (float)(W[0]);
-					float w1 = (float)(W[1]);
-					float w2 = (float)(W[2]);
-					selectedNeuronPositions.Add(new OpenTK.Vector3(w0, w1, w2));
+					selectedNeuronPositions.Add(new OpenTK.Vector3((float)W[0], (float)W[1], (float)W[2]));
 				}
 			}
 		}

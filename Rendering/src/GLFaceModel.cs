@@ -238,12 +238,12 @@ namespace Rendering
 
         public void PrepareColors()
         {
-            OpenTK.Graphics.Color4 defuse = new OpenTK.Graphics.Color4();
-            defuse.R = (float) (FaceModel.DiffuseColor.R / 255.0);
-            defuse.G = (float) (FaceModel.DiffuseColor.G / 255.0);
-            defuse.B = (float) (FaceModel.DiffuseColor.B / 255.0);
+            OpenTK.Graphics.Color4 diffuse = new OpenTK.Graphics.Color4();
+            diffuse.R = (float) (FaceModel.DiffuseColor.R / 255.0);
+            diffuse.G = (float) (FaceModel.DiffuseColor.G / 255.0);
+            diffuse.B = (float) (FaceModel.DiffuseColor.B / 255.0);
             // Transparency 0 is opaque, so the diffuse alpha is one minus it.
-            defuse.A = 1 - FaceModel.Transparency;
+            diffuse.A = 1 - FaceModel.Transparency;
 
             OpenTK.Graphics.Color4 specular = new OpenTK.Graphics.Color4();
             specular.R = (float) (FaceModel.SpecularColor.R / 255.0);
@@ -255,9 +255,9 @@ namespace Rendering
 
             // Setting AmbientAndDiffuse to white first, then Diffuse and Ambient override parts of
             // it; order matters.
-            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.AmbientAndDiffuse, (OpenTK.Graphics.Color4) Color.White);
+            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.AmbientAndDiffuse, Color.White);
 
-            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Diffuse, defuse);
+            GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Diffuse, diffuse);
 
             // Ambient takes four components; the intensity gives a gray.
             GL.Material(MaterialFace.FrontAndBack, MaterialParameter.Ambient, new OpenTK.Graphics.Color4(FaceModel.AmbientIntensity, FaceModel.AmbientIntensity, FaceModel.AmbientIntensity, 1));
@@ -340,9 +340,8 @@ namespace Rendering
 
             GL.Begin(BeginMode.Triangles);
 
-            foreach(var ci in clustered)
+            foreach(var j in clustered)
             {
-                int j = ci;
                 Triangle triangle = faceModel.Triangles[j];
                 GL.Normal3(norm[j].X, norm[j].Y, norm[j].Z);
                 GL.Color3(Color.Yellow);
@@ -354,9 +353,8 @@ namespace Rendering
                 GL.Vertex3(vert2.ToGLVector3());
             }
 
-            foreach (var ci in selected)
+            foreach (var j in selected)
             {
-                int j = ci;
                 Triangle triangle = faceModel.Triangles[j];
                 GL.Normal3(norm[j].X, norm[j].Y, norm[j].Z);
                 GL.Color3(Color.Green);
