@@ -43,8 +43,8 @@ namespace SOMS
         {
             Dictionary<Point3d, DirectCube> res = new Dictionary<Point3d, DirectCube>();
             // This is the cell size for the unpadded interior of the grid. For example, with Side
-            // 12 and Padding 1, geSz is 0.1.
-            double geSz = 1.0 / (Side - Padding * 2);
+            // 12 and Padding 1, cellSize is 0.1.
+            double cellSize = 1.0 / (Side - Padding * 2);
             for(int ti = 0; ti < model.Triangles.Count; ti++)
             {
                 var v1 = model.Vertices[model.Triangles[ti].Index1];
@@ -61,9 +61,9 @@ namespace SOMS
                 {
                     // Each coordinate is mapped to a padded voxel and clamped into [0, Side-1], so
                     // values outside the unit range land in border voxels.
-                    int x = Padding + (int)Math.Floor(v[0] / geSz);
-                    int y = Padding + (int)Math.Floor(v[1] / geSz);
-                    int z = Padding + (int)Math.Floor(v[2] / geSz);
+                    int x = Padding + (int)Math.Floor(v[0] / cellSize);
+                    int y = Padding + (int)Math.Floor(v[1] / cellSize);
+                    int z = Padding + (int)Math.Floor(v[2] / cellSize);
                     if (x >= Side)
                         x = Side - 1;
                     if (y >= Side)

@@ -80,8 +80,8 @@ namespace SOMS
             }
 
             List<int> perm = new List<int>();
-            List<int> bori = new List<int>();
-            List<int> inte = new List<int>();
+            List<int> borderIndices = new List<int>();
+            List<int> interiorIndices = new List<int>();
 
             for (int i = 0; i < Vertices.Length; i++)
                 perm.Add(i);
@@ -96,9 +96,9 @@ namespace SOMS
             for (int i = cnt; i < perm.Count; i++)
             {
                 if (_Border.Contains(perm[i]))
-                    bori.Add(newV.Count);
+                    borderIndices.Add(newV.Count);
                 else
-                    inte.Add(newV.Count);
+                    interiorIndices.Add(newV.Count);
                 _selected[perm[i]] = newV.Count;
                 newV.Add(Vertices[perm[i]]);
             }
@@ -112,16 +112,16 @@ namespace SOMS
                 if (NormalDifferences[Permutation[i]] < limit)
                 {
                     if (_Border.Contains(Permutation[i]))
-                        bori.Add(newV.Count);
+                        borderIndices.Add(newV.Count);
                     else
-                        inte.Add(newV.Count);
+                        interiorIndices.Add(newV.Count);
                     _selected[Permutation[i]] = newV.Count;
                     newV.Add(Vertices[Permutation[i]]);
                     tomix--;
                 }
             // Border and Interior hold positions in the new V, not original vertex indices.
-            Border = bori.ToArray();
-            Interior = inte.ToArray();
+            Border = borderIndices.ToArray();
+            Interior = interiorIndices.ToArray();
             V = newV.ToArray();
         }
 

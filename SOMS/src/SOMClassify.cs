@@ -422,7 +422,7 @@ namespace SOMS
                     // has entropy 0, and p*log p at p=1 is 0 anyway.
                     if (i.Value > 0 && i.Value < chnums)
                     {
-                        b = (double)i.Value / (double)chnums;
+                        b = (double)i.Value / chnums;
                         b*= Math.Log(b);
                     }
                     acc += b; // accumulator for entropy
@@ -450,7 +450,7 @@ namespace SOMS
                     test[p.X, p.Y]++;
             }
             double ret = 0;
-            double sz = 1.0 / (double)data.Length;
+            double sz = 1.0 / data.Length;
             for (int i = 0; i < SOM.Width; i++)
                 for (int j = 0; j < SOM.Height; j++)
                 {
@@ -463,7 +463,7 @@ namespace SOMS
                         // For a mixed neuron this is (p ln p + (1-p) ln(1-p) + 0.5)*2 times its
                         // share of all inputs. With p=0.5 it gives (−0.693+0.5)*2, about −0.386
                         // per share, so the score can go negative.
-                        double proba = (double)test[i, j] / (double)total[i, j];
+                        double proba = (double)test[i, j] / total[i, j];
                         ret += 
                             (proba * Math.Log(proba) +
                             (1-proba) * Math.Log(1-proba) + 0.5

@@ -337,7 +337,7 @@ namespace SOMS
             currentRunning = som;
             som.RunFor(SelectorSOMSteps, projection, TrainingSet.Both);
             currentRunning = null;
-            // Kept so that PrepeareClusteredTriangles looks up LastHit with the same array
+            // Kept so that PrepareClusteredTriangles looks up LastHit with the same array
             // instances the accepted SOM was trained on.
             projectedInputs = projection.V;
 
@@ -458,7 +458,7 @@ namespace SOMS
                 }
             }
 
-            PrepeareClusteredTriangles(aktual);
+            PrepareClusteredTriangles(aktual);
             FilterSOM = aktual;
         }
 
@@ -466,7 +466,7 @@ namespace SOMS
         /// Marks every triangle that is not already selected and has at least one input landing on
         /// a neuron also hit by an input of a selected triangle.
         /// </summary>
-        public void PrepeareClusteredTriangles(BasicSOM som)
+        public void PrepareClusteredTriangles(BasicSOM som)
         {
             TrianglesClustered.Clear();
             HashSet<Point> somPts = new HashSet<Point>();
@@ -604,7 +604,7 @@ namespace SOMS
 
         private void FilterData(FullFlexTrainData result)
         {
-            PrepeareClusteredTriangles(FilterSOM);
+            PrepareClusteredTriangles(FilterSOM);
         }
 
         public void ForceStop()
