@@ -56,7 +56,7 @@ namespace FaceDisplay.Factories
                     // The network dimension comes from the prepared data, so FullFlexData must be
                     // set before CreateANN is called.
                     if (this.FullFlexData == null) throw new System.Exception("FullFlexData must be available first!");
-                    dim = (int)this.FullFlexData.Dimensions;
+                    dim = this.FullFlexData.Dimensions;
                     break;
             }
             GrowingNeuralGas gng = new GrowingNeuralGas(this.InputType);
