@@ -69,7 +69,7 @@ namespace ShowLenetOutput
             var sn = setnames.ToArray();
             // Exactly three splits are taken as training/validation/test. Any other count gets
             // generic names and drops the loaded face names, since they would not line up.
-            if (o.Dimension != 3)
+            if (o.Dimension != setnames.Length)
             {
                 faceNames.Clear();
                 sn = new string[o.Dimension];

@@ -72,7 +72,7 @@ namespace ShowLenetOutput
             }
 
             var sn = setnames.ToArray();
-            if (o.Dimension != 3)
+            if (o.Dimension != setnames.Length)
             {
                 faceNames.Clear();
                 sn = new string[o.Dimension];
