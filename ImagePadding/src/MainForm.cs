@@ -415,8 +415,8 @@ namespace ImagePadding
             if (args.Length >= 4)
             {
                 string typ = args[1];
-                string i = args[2];
-                string o = args[3];
+                string input = args[2];
+                string output = args[3];
                 int size = 32, height = 32;
                 if (typ == "2d")
                 {
@@ -429,21 +429,21 @@ namespace ImagePadding
                     }
                     if(args.Length >= 6 && Int32.TryParse(args[5], out parsed)) height = parsed;
 
-                    string outfile = Path.Combine(Path.GetDirectoryName(i), "pad."+Path.GetFileNameWithoutExtension(i)+".bmp");
-                    PadFile(i, outfile, size, height);
+                    string outfile = Path.Combine(Path.GetDirectoryName(input), "pad."+Path.GetFileNameWithoutExtension(input)+".bmp");
+                    PadFile(input, outfile, size, height);
                     tbFiles.Text = outfile;
                     numericUpDownWidth.Value = size;
                     numericUpDownHeight.Value = height;
                     // The padded file is passed five times so the converter has several entries;
                     // with forcedFormat false they all go to the training set.
-                    FilesToPython2D(new string[] { outfile, outfile, outfile, outfile, outfile }, size, height, o, false);
+                    FilesToPython2D(new string[] { outfile, outfile, outfile, outfile, outfile }, size, height, output, false);
                     // The form closes after command-line work so the tool exits without showing a
                     // window.
                     Close(); 
                 }
                 if (typ == "3d")
                 {   
-                    FilesToPython3D(new string[] { i, i, i, i, i }, o, false);
+                    FilesToPython3D(new string[] { input, input, input, input, input }, output, false);
                     Close();
                 }
             }
